@@ -8,6 +8,8 @@ using System.Security.Cryptography;
 
 namespace GOTCHA_Challenge
 {
+    using BCrypt = BCrypt.Net.BCrypt;
+
     static class GOTCHA_Challenge
     {
         /// <summary>
@@ -44,7 +46,7 @@ namespace GOTCHA_Challenge
                 pwd_string += number;
             }
 
-            return BCrypt.CheckPassword(pwd_string, pwdHashBCrypt);
+            return BCrypt.Verify(pwd_string, pwdHashBCrypt);
         }
 
         public static string storePassword(int pwd, string[] labels)
