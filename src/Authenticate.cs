@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 
 namespace GOTCHA_Challenge
@@ -49,7 +50,7 @@ namespace GOTCHA_Challenge
 
         private void logIn()
         {
-            var permutation = new int[labels.Length];
+            var permutation = Enumerable.Repeat(-1, labels.Length).ToArray();
             for (int j = 0; j < labelChoices.Length; j++)
             {
                 if (labelChoices[j].SelectedIndex < 0)

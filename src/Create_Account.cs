@@ -31,6 +31,11 @@ namespace GOTCHA_Challenge
         /// </summary>
         internal static T[] showPuzzles<T>(string password, Control panel, out int pwd, Func<T> newInput) where T : Control
         {
+            foreach (var cell in panel.Controls.OfType<Control>().ToArray())
+            {
+                ((PictureBox)cell.Controls[0]).Image.Dispose();
+                cell.Dispose();
+            }
             panel.Controls.Clear();
             if (!int.TryParse(password, out pwd))
             {

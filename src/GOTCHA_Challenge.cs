@@ -62,6 +62,7 @@ namespace GOTCHA_Challenge
                 permutation[i] = i;
 
             permutation = permutation.OrderBy(x => nextSecureInt(r)).ToList().ToArray<int>();
+            r.Dispose();
 
             // generate string that is permuted.
             string annotationString = "";
@@ -128,6 +129,8 @@ namespace GOTCHA_Challenge
 
                 }
             }
+            m.Dispose();
+            g.Dispose();
 
             return inkblot;
         }
