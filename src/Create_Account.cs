@@ -43,7 +43,7 @@ namespace GOTCHA_Challenge
                 return new T[0];
             }
 
-            var inputs = GOTCHA_Challenge.generatePuzzles(pwd).Select(image =>
+            return GOTCHA_Challenge.generatePuzzles(pwd).Select(image =>
             {
                 var input = newInput();
                 input.Width = 200;
@@ -52,8 +52,7 @@ namespace GOTCHA_Challenge
                 cell.Controls.Add(input);
                 panel.Controls.Add(cell);
                 return input;
-            });
-            return inputs.ToArray();
+            }).ToArray();
         }
 
         private void createAccount()

@@ -61,7 +61,7 @@ namespace GOTCHA_Challenge
             for (int i = 0; i < labels.Length; i++)
                 permutation[i] = i;
 
-            permutation = permutation.OrderBy(x => nextSecureInt(r)).ToList().ToArray<int>();
+            permutation = permutation.OrderBy(x => nextSecureInt(r)).ToArray();
             r.Dispose();
 
             // generate string that is permuted.
@@ -107,7 +107,7 @@ namespace GOTCHA_Challenge
                 g.FillEllipse(brush, start1x, start1y, 60, 60);
                 g.FillEllipse(brush, width - start1x-60, start1y, 60, 60);
 
-                if (i < (nLines) / 2)
+                if (i < nLines / 2)
                 {
                     var angle1 = r.Next(-45, 45);
 
